@@ -13,10 +13,11 @@ namespace WindowsFormsApp1
         {
             Check("JM_SCANJM", JM4.JM_SCANJM());
             uint units = JM4.JM_JMNUM();
+            byte[] name = Encoding.UTF8.GetBytes(args[0] + "\0");
             for (uint n = 0; n < units; n++)
             {
                 Console.WriteLine($"unit {n}: id {JM4.JM_JMID(n)}");
-                Check("JM_OPENPCJMO", JM4.JM_OPENPCJMO(n, Encoding.UTF8.GetBytes(args[0] + "\0")));
+                Check("JM_OPENPCJMO", JM4.JM_OPENPCJMO(n, name));
                 for (uint p = 0; p < JM4.JM_PORTNUM(n); p++)
                 {
                     Check("JM_START", JM4.JM_START(n, JM4.JM_PORTID(n, p)));
